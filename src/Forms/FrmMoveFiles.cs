@@ -60,7 +60,7 @@ namespace NtNorrafenPrinter.Main.Forms
 			string[] dirs = Directory.GetDirectories(dirctory);
 			foreach (string dir in dirs)
 			{
-				string tdir = Path.Combine(Application.StartupPath, dir.Substring(dirctory.Length + 1));
+				string tdir = Path.Combine(Application.StartupPath, dir.Substring(DOWNLOAD_TEMP_FOLDER.Length + 1));
 				MessageBox.Show(tdir);
 				if (!Directory.Exists(tdir)) 
 					Directory.CreateDirectory(tdir);
@@ -69,7 +69,7 @@ namespace NtNorrafenPrinter.Main.Forms
 			string[] files = Directory.GetFiles(dirctory);
 			foreach (string filePath in files)
 			{
-				string fileName = Path.Combine(Application.StartupPath, filePath.Substring(dirctory.Length + 1));
+				string fileName = Path.Combine(Application.StartupPath, filePath.Substring(DOWNLOAD_TEMP_FOLDER.Length + 1));
 				if((Path.GetFileName(filePath).ToLower() == "liveupdate.fileupdate.exe") || (Path.GetFileName(filePath).ToLower() == "icsharpcode.sharpziplib.dll") || Path.GetFileName(filePath).ToLower() == "liveupdate.download.dll")
 				{
 					File.Delete(filePath);
