@@ -9,6 +9,9 @@ using System.Threading;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
+// One test at a time: a child process that ends while the form test opens the X display can make that fail.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LiveUpdate.Tests
 {
 	/// <summary>
@@ -47,7 +50,11 @@ namespace LiveUpdate.Tests
 
 		public void Dispose()
 		{
-			if (server != null && !server.HasExited) server.Kill();
+			if (server != null && !server.HasExited)
+			{
+				server.Kill();
+				server.WaitForExit();
+			}
 			Directory.Delete(work, true);
 		}
 
