@@ -25,7 +25,11 @@ public class LiveUpdateService(string folder)
     public string GetCurrentVersion() => File.ReadAllText(Path.Combine(folder, "version.txt")).Trim();
 
     [OperationContract(Action = "http://tempuri.org/GetUpdateFileInfo")]
-    public UpdateFileInfo GetUpdateFileInfo() => new() { FileName = Path.GetFileName(ZipPath), FileLength = new FileInfo(ZipPath).Length };
+    public UpdateFileInfo GetUpdateFileInfo()
+    {
+        var zip = new FileInfo(ZipPath);
+        return new() { FileName = zip.Name, FileLength = zip.Length };
+    }
 
     [OperationContract(Action = "http://tempuri.org/GetUpdateFileBlock")]
     public byte[] GetUpdateFileBlock(long offset)
