@@ -61,7 +61,6 @@ namespace NtNorrafenPrinter.Main.Forms
 			foreach (string dir in dirs)
 			{
 				string tdir = Path.Combine(Application.StartupPath, dir.Substring(DOWNLOAD_TEMP_FOLDER.Length + 1));
-				MessageBox.Show(tdir);
 				if (!Directory.Exists(tdir)) 
 					Directory.CreateDirectory(tdir);
 				MoveDirectory(dir);

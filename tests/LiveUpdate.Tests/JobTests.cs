@@ -45,7 +45,8 @@ namespace LiveUpdate.Tests
 			random.NextBytes(data);
 			File.WriteAllBytes(Path.Combine(content, "data.bin"), data);
 			File.WriteAllText(Path.Combine(content, "readme.txt"), "version 1.1.0.0");
-			new FastZip().CreateZip(Path.Combine(package, "update.zip"), content, false, null);
+			File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(content, "sub")).FullName, "sub.txt"), "in a subfolder");
+			new FastZip().CreateZip(Path.Combine(package, "update.zip"), content, true, null);
 		}
 
 		public void Dispose()
@@ -86,8 +87,8 @@ namespace LiveUpdate.Tests
 
 		void AssertInstalled()
 		{
-			foreach (string file in Directory.GetFiles(content))
-				Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(app, Path.GetFileName(file))));
+			foreach (string file in Directory.GetFiles(content, "*", SearchOption.AllDirectories))
+				Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(app, file.Substring(content.Length + 1))));
 			Assert.Contains("CurrentVersion=1.1.0.0", Ini);
 			Assert.False(Directory.Exists(Path.Combine(app, "~updateFiles")));
 			for (int i = 0; i < 50 && !File.Exists(Path.Combine(app, "ran")); i++) Thread.Sleep(100);
