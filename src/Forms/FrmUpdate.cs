@@ -38,7 +38,7 @@ namespace NtNorrafenPrinter.Main.Forms
 			InitializeComponent();
 		}
 
-		private void frmMain_Load(object sender, System.EventArgs e)
+		private void FrmUpdate_Load(object sender, System.EventArgs e)
 		{
 			Controls.Remove(gbUpdateInfo);
 			Controls.Add(lblUpdateInfo);
@@ -283,7 +283,7 @@ namespace NtNorrafenPrinter.Main.Forms
 			this.Name = "FrmUpdate";
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "自动升级...";
-			this.Load += new System.EventHandler(this.frmMain_Load);
+			this.Load += new System.EventHandler(this.FrmUpdate_Load);
 			this.gbUpdateInfo.ResumeLayout(false);
 			this.gbUpdateInfo.PerformLayout();
 			this.ResumeLayout(false);
