@@ -18,7 +18,7 @@ namespace LiveUpdate.Tests
 	/// Runs the built program, as its users do, from a temporary copy of its output with mono,
 	/// against the stand-in update server started on a package folder that the test fills.
 	/// </summary>
-	public class JobTests : IDisposable
+	public class ProgramRunTests : IDisposable
 	{
 		const string Port = "5081";
 		static readonly string Root = Metadata("Root"), Configuration = Metadata("Configuration");
@@ -27,7 +27,7 @@ namespace LiveUpdate.Tests
 		Process server;
 		readonly List<string> serverOutput = new List<string>();
 
-		public JobTests()
+		public ProgramRunTests()
 		{
 			app = Directory.CreateDirectory(Path.Combine(work, "app")).FullName;
 			package = Directory.CreateDirectory(Path.Combine(work, "package")).FullName;
@@ -61,7 +61,7 @@ namespace LiveUpdate.Tests
 
 		static string Metadata(string key)
 		{
-			return typeof(JobTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == key).Value;
+			return typeof(ProgramRunTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == key).Value;
 		}
 
 		void RunProgram(string serverVersion)
